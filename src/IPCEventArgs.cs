@@ -1,0 +1,7 @@
+namespace Elvidor.Util
+{
+    /// <summary>
+    /// Handler signature for events that deliver arriving IPC data.
+    /// </summary>
+    public delegate void IPCDataArrivedEventHandler(object sender, IPCDataArrivedEventArgs e);
+}
