@@ -277,9 +277,8 @@ namespace Elvidor.Util
         }
 
         /// <summary>
-        /// Name matching uses ordinal == and so is case-sensitive, although registry names are not.
-        /// "lanbetec" will not match "LANBETEC", and the callers then call CreateSubKey, which opens
-        /// the existing key anyway.
+        /// Name matching ignores case (ordinal), as registry names do, so "lanbetec" matches
+        /// "LANBETEC".
         /// </summary>
         public static bool TestHasSubRegKey(RegistryKey parent, string keyName)
         {
@@ -301,7 +300,7 @@ namespace Elvidor.Util
             {
                 foreach (string key in noKeyPresent)
                 {
-                    if (keyName == key)
+                    if (string.Equals(keyName, key, StringComparison.OrdinalIgnoreCase))
                     {
                         return true;
                     }
@@ -712,7 +711,7 @@ namespace Elvidor.Util
             else
             {
                 // On a 64-bit OS the native Uninstall key is checked first, and the Wow6432Node
-                // one only when the first check fails. Both lookups use the case-sensitive match
+                // one only when the first check fails. Both lookups use the case-insensitive match
                 // in TestHasSubRegKey.
                 retVal = QueryInstallInRegedit32(regKey);
                 if (!retVal)
@@ -726,7 +725,7 @@ namespace Elvidor.Util
         /// <summary>
         /// 校验驱动是否已经安装
         /// </summary>
-        /// <param name="regKey">卸载信息中的注册表项名称 大小写严格匹配</param>
+        /// <param name="regKey">卸载信息中的注册表项名称 不区分大小写</param>
         public static bool ConfirmDriverThatInstalled(string regKey)
         {
             bool retVal = false;
