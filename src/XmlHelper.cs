@@ -80,11 +80,12 @@ namespace Elvidor.Util
             try
             {
                 System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(List<TEntity>));
-                Stream fs = new FileStream(FilePath, FileMode.Open, FileAccess.Read, FileShare.Read);
-                // The root element must match what XmlSerializer writes for List<TEntity>, as
-                // produced by SerializeObjs.
-                List_Object = serializer.Deserialize(fs) as List<TEntity>;
-                fs.Close();
+                using (Stream fs = new FileStream(FilePath, FileMode.Open, FileAccess.Read, FileShare.Read))
+                {
+                    // The root element must match what XmlSerializer writes for List<TEntity>, as
+                    // produced by SerializeObjs.
+                    List_Object = serializer.Deserialize(fs) as List<TEntity>;
+                }
 
             }
             catch (Exception ex)
@@ -105,11 +106,15 @@ namespace Elvidor.Util
             try
             {
                 System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(List<TEntity>));
-                TextWriter textWriter = new StreamWriter(FilePath);
-                serializer.Serialize(textWriter, List_Object);
-                textWriter.Close();
+                using (TextWriter textWriter = new StreamWriter(FilePath))
+                {
+                    serializer.Serialize(textWriter, List_Object);
+                }
             }
-            catch (Exception e) { }
+            catch (Exception e)
+            {
+                throw new TelleliaRecoverableException("Serialize to " + FilePath + " failed.", e);
+            }
         }
 
         /// <summary>
@@ -151,9 +156,9 @@ namespace Elvidor.Util
         public XmlNode GetNode(string xPath)
         {
             XmlNode node = null;
-            // IsEmpty is true only for a self-closing root such as <root/>; a root with children
-            // or text passes.
-            if (!_rootElement.IsEmpty)
+            // With no root (a missing or broken file) nothing is read. IsEmpty is true only for a
+            // self-closing root such as <root/>; a root with children or text passes.
+            if (_rootElement != null && !_rootElement.IsEmpty)
             {
                 try
                 {
@@ -175,7 +180,7 @@ namespace Elvidor.Util
         public string GetValue(string xPath)
         {
             string strVal = string.Empty;
-            if (!_rootElement.IsEmpty)
+            if (_rootElement != null && !_rootElement.IsEmpty)
             {
                 try
                 {
@@ -199,7 +204,7 @@ namespace Elvidor.Util
         public string GetAttributeValue(string xPath, string attributeName)
         {
             string strVal = string.Empty;
-            if (!_rootElement.IsEmpty)
+            if (_rootElement != null && !_rootElement.IsEmpty)
             {
                 try
                 {
@@ -219,7 +224,7 @@ namespace Elvidor.Util
         /// <param name="xmlNode"></param>
         public void AppendNode(XmlNode xmlNode)
         {
-            if (!_rootElement.IsEmpty)
+            if (_rootElement != null)
             {
                 try
                 {
@@ -240,7 +245,7 @@ namespace Elvidor.Util
         /// <param name="xPath"></param>
         public void RemoveNode(string xPath)
         {
-            if (!_rootElement.IsEmpty)
+            if (_rootElement != null && !_rootElement.IsEmpty)
             {
                 try
                 {
@@ -262,7 +267,7 @@ namespace Elvidor.Util
         {
             // A self-closing root is never saved, so an emptied document leaves the old file in
             // place.
-            if (!_rootElement.IsEmpty)
+            if (_rootElement != null && !_rootElement.IsEmpty)
             {
                 try
                 {
@@ -284,7 +289,7 @@ namespace Elvidor.Util
         public XmlNode GetFirstNode(string xPath)
         {
             XmlNode node = null;
-            if (!_rootElement.IsEmpty)
+            if (_rootElement != null && !_rootElement.IsEmpty)
             {
                 try
                 {
@@ -305,7 +310,7 @@ namespace Elvidor.Util
         public XmlNode GetNextNode(XmlNode itemNode)
         {
             XmlNode node = null;
-            if (!_rootElement.IsEmpty)
+            if (_rootElement != null && !_rootElement.IsEmpty)
             {
                 // Sibling order follows document order; returns null after the last sibling.
                 node = itemNode.NextSibling;
@@ -322,7 +327,7 @@ namespace Elvidor.Util
         public string GetElementValue(XmlNode itemNode, string xPath)
         {
             string strVal = string.Empty;
-            if (!_rootElement.IsEmpty)
+            if (_rootElement != null && !_rootElement.IsEmpty)
             {
                 try
                 {

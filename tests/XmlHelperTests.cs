@@ -56,6 +56,7 @@ namespace Elvidor.Util.Tests
             Assert.Equal(TelleliaRunState.Running, read[0].TelleliaRunState);
             Assert.Equal(TelleliaRunState.Stopped, read[1].TelleliaRunState);
             Assert.Null(XmlHelper.GetObjsFromXml<StartupInfo>(Path.Combine(_dir, "missing.xml")));
+            Assert.Throws<TelleliaRecoverableException>(() => XmlHelper.SerializeObjs(startups, Path.Combine(_dir, "missing", "startups.xml")));
         }
 
         [Fact]
@@ -114,13 +115,19 @@ namespace Elvidor.Util.Tests
             empty.CreateRootNode("plain");
             empty.Save();
             Assert.False(File.Exists(emptyPath));
+            empty.AppendNode(empty.CreateNewNode("item"));
+            empty.Save();
+            Assert.True(File.Exists(emptyPath));
         }
 
         [Fact]
-        public void AFileThatIsNotWellFormedIsDeletedOnOpen()
+        public void AFileThatIsNotWellFormedIsDeletedOnOpenAndNotSavedAgain()
         {
             string path = WriteFile("broken.xml", "<config><server>");
-            new XmlHelper(path);
+            var xml = new XmlHelper(path);
+            Assert.False(File.Exists(path));
+            Assert.Null(xml.GetNode("server"));
+            xml.Save();
             Assert.False(File.Exists(path));
         }
     }
