@@ -57,9 +57,10 @@ namespace Elvidor.Util
                     lmKey.Dispose();
                     return false;
                 }
-                // A missing InstallationType value makes ToString throw NullReferenceException. On
-                // the success path lmKey and osKey are never disposed.
+                // A missing InstallationType value makes ToString throw NullReferenceException.
                 string installType = osKey.GetValue("InstallationType").ToString();
+                osKey.Dispose();
+                lmKey.Dispose();
                 if (string.Compare(installType, "Client", true) == 0)
                 {
                     return true;
@@ -91,6 +92,8 @@ namespace Elvidor.Util
                     return false;
                 }
                 string installType = osKey.GetValue("InstallationType").ToString();
+                osKey.Dispose();
+                lmKey.Dispose();
                 if (string.Compare(installType, "Client", true) == 0)
                 {
                     return true;
@@ -171,8 +174,9 @@ namespace Elvidor.Util
 
         /// <summary>
         /// Opens with full-control read/write access, so callers can create or delete under the
-        /// returned key. Any exception, such as a permissions failure or a null root, is logged and
-        /// turned into null. A missing key also gives null, but is only logged.
+        /// returned key. Where that access is denied, as under LocalMachine for a process that is
+        /// not elevated, the key is opened read-only. Any other exception, such as a null root, is
+        /// logged and turned into null. A missing key also gives null, but is only logged.
         /// </summary>
         public static RegistryKey RegOpenSubKey(RegistryKey root, string path)
         {
@@ -184,7 +188,14 @@ namespace Elvidor.Util
                 // root.Name is read inside the try so that a null root is caught too; rootPath
                 // then stays null in the log text.
                 rootPath = root.Name;
-                subKey = root.OpenSubKey(path, RegistryKeyPermissionCheck.ReadWriteSubTree, System.Security.AccessControl.RegistryRights.FullControl);
+                try
+                {
+                    subKey = root.OpenSubKey(path, RegistryKeyPermissionCheck.ReadWriteSubTree, System.Security.AccessControl.RegistryRights.FullControl);
+                }
+                catch (System.Security.SecurityException)
+                {
+                    subKey = root.OpenSubKey(path, false);
+                }
             }
             catch (Exception e)
             {
@@ -243,6 +254,7 @@ namespace Elvidor.Util
             catch (Exception e)
             {
                 _logger.Error("GetSubKeyNames '" + keyParentName + " failed. " + e.Message);
+                childKey.Dispose();
                 return false;
             }
 
@@ -255,6 +267,7 @@ namespace Elvidor.Util
                 {
                     if (!RecurseDeleteRegKey(childKey, realKeyToBeDeleted))
                     {
+                        childKey.Dispose();
                         return false;
                     }
                 }
