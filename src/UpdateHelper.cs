@@ -19,8 +19,8 @@ namespace Elvidor.Util
         {
             bool flag = false;
             using (RegistryKey r_key = CommonUtil.RegOpenCurrentUser())
+            using (RegistryKey ass_key = CommonUtil.RegOpenSubKey(r_key, @"SOFTWARE\LANBETEC\LanbetecAssistant\Settings"))
             {
-                RegistryKey ass_key = CommonUtil.RegOpenSubKey(r_key, @"SOFTWARE\LANBETEC\LanbetecAssistant\Settings");
                 if (ass_key == null)
                 {
                     return false;
@@ -59,8 +59,8 @@ namespace Elvidor.Util
         private static void ClearUpdateInfo()
         {
             using (RegistryKey r_key = CommonUtil.RegOpenCurrentUser())
+            using (RegistryKey ass_key = CommonUtil.RegOpenSubKey(r_key, @"SOFTWARE\LANBETEC\LanbetecAssistant\Settings"))
             {
-                RegistryKey ass_key = CommonUtil.RegOpenSubKey(r_key, @"SOFTWARE\LANBETEC\LanbetecAssistant\Settings");
                 if (ass_key == null)
                 {
                     return;
@@ -134,6 +134,10 @@ namespace Elvidor.Util
             // Read before the updater starts so its own registry changes cannot affect this
             // result.
             bool result = CheckUpdateInfo();
+            if (updateExe == null)
+            {
+                return result;
+            }
             Process p = new Process();
             p.StartInfo = new ProcessStartInfo(updateExe);
             // The updater receives the literal argument "bymain".
@@ -157,8 +161,8 @@ namespace Elvidor.Util
         public static DateTime GetRecentStartupTime()
         {
             using (RegistryKey r_key = CommonUtil.RegOpenCurrentUser())
+            using (RegistryKey ass_key = CommonUtil.RegOpenSubKey(r_key, @"SOFTWARE\LANBETEC\LanbetecAssistant\Settings"))
             {
-                RegistryKey ass_key = CommonUtil.RegOpenSubKey(r_key, @"SOFTWARE\LANBETEC\LanbetecAssistant\Settings");
                 if (ass_key == null)
                 {
                     return DateTime.Now.AddMonths(-1);
