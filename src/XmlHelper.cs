@@ -33,12 +33,10 @@ namespace Elvidor.Util
         /// <returns></returns>
         private static XmlElement CreateRootElement(string xmlFilePath)
         {
-            string fileDir = "";
-            fileDir = xmlFilePath;
             XmlDocument doc = new XmlDocument();
             // A null resolver stops DTDs and external entities from being fetched during load.
             doc.XmlResolver = null;
-            doc.Load(fileDir);
+            doc.Load(xmlFilePath);
             return doc.DocumentElement;
         }
 
@@ -88,7 +86,7 @@ namespace Elvidor.Util
                 }
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return null;
             }
@@ -130,7 +128,7 @@ namespace Elvidor.Util
                 {
                     _xmlDoc.Load(_filePath);
                 }
-                catch (Exception ex)  //如果文件不合法则删除
+                catch (Exception)  //如果文件不合法则删除
                 {
                     _rootElement = null;
                     try
@@ -164,7 +162,7 @@ namespace Elvidor.Util
                 {
                     node = _rootElement.SelectSingleNode(xPath);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     return null;
                 }
@@ -188,7 +186,7 @@ namespace Elvidor.Util
                     // invalid, but an empty string for an empty root.
                     strVal = _rootElement.SelectSingleNode(xPath).InnerText;
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     return null;
                 }
@@ -210,7 +208,7 @@ namespace Elvidor.Util
                 {
                     strVal = _rootElement.SelectSingleNode(xPath).Attributes[attributeName].Value;
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     return null;
                 }
@@ -273,7 +271,7 @@ namespace Elvidor.Util
                 {
                     _xmlDoc.Save(_filePath);
                 }
-                catch (Exception ex)  //保存不成功则删除该文件
+                catch (Exception)  //保存不成功则删除该文件
                 {
                     // A failed save deletes the file, so a partial write does not remain; this
                     // delete is not guarded and can throw.
@@ -295,7 +293,7 @@ namespace Elvidor.Util
                 {
                     node = _rootElement.SelectSingleNode(xPath);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     return null;
                 }
@@ -334,7 +332,7 @@ namespace Elvidor.Util
                     // The path is relative to itemNode, not to the root.
                     strVal = itemNode.SelectSingleNode(xPath).InnerText;
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                     return null;
                 }
@@ -355,7 +353,7 @@ namespace Elvidor.Util
                 _rootElement = _xmlDoc.CreateElement(xPath);
                 _xmlDoc.AppendChild(_rootElement);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return null;
             }
@@ -378,7 +376,7 @@ namespace Elvidor.Util
                 _rootElement.SetAttribute(attribute, value);
                 _xmlDoc.AppendChild(_rootElement);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return null;
             }
@@ -397,7 +395,7 @@ namespace Elvidor.Util
             {
                 node = _xmlDoc.CreateElement(xPath);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return null;
             }
