@@ -1,7 +1,5 @@
 using System.Diagnostics;
 
-using log4net;
-
 namespace Elvidor.Util
 {
     /// <summary>
@@ -48,7 +46,7 @@ namespace Elvidor.Util
         public static void DebugAssert(bool condition)
         {
 #if DEBUG
-            System.Diagnostics.Debug.Assert(condition);
+            Debug.Assert(condition);
 #endif
         }
     }

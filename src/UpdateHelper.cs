@@ -17,7 +17,7 @@ namespace Elvidor.Util
         /// </summary>
         private static bool CheckUpdateInfo()
         {
-            bool flag = false;
+            bool hasUpdate = false;
             using (RegistryKey r_key = CommonUtil.RegOpenCurrentUser())
             using (RegistryKey ass_key = CommonUtil.RegOpenSubKey(r_key, @"SOFTWARE\LANBETEC\LanbetecAssistant\Settings"))
             {
@@ -38,8 +38,8 @@ namespace Elvidor.Util
                 uint updateVerCode = Convert.ToUInt32(objUpdateVerCode);
                 // Numeric comparison on the codes, so 105 beats 99 where a string comparison would
                 // not.
-                flag = (updateVerCode > verCode);
-                if (!flag)
+                hasUpdate = (updateVerCode > verCode);
+                if (!hasUpdate)
                 {
                     return false;
                 }
@@ -47,13 +47,13 @@ namespace Elvidor.Util
                 string newExePath = Path.Combine(appDataPath, @"LanbetecAssistant\Applications\LanbetecAssistant.exe");
                 // A pending version with no downloaded file would loop forever, so its registry
                 // entry is reset below.
-                flag = flag && File.Exists(newExePath);
-                if (!flag)
+                hasUpdate = hasUpdate && File.Exists(newExePath);
+                if (!hasUpdate)
                 {
                     ClearUpdateInfo();
                 }
             }
-            return flag;
+            return hasUpdate;
         }
 
         private static void ClearUpdateInfo()
@@ -100,7 +100,7 @@ namespace Elvidor.Util
                         string exePath = Path.Combine(installPath, "LanbetecAssistant.exe");
                         // GetVersionInfo throws FileNotFoundException if the executable is missing
                         // from installPath.
-                        FileVersionInfo fvi = System.Diagnostics.FileVersionInfo.GetVersionInfo(exePath);
+                        FileVersionInfo fvi = FileVersionInfo.GetVersionInfo(exePath);
                         ass_key.SetValue("InstallPath", installPath, RegistryValueKind.String);
                         ass_key.SetValue("VersionCode", fvi.FilePrivatePart, RegistryValueKind.DWord);
                         // Written in a fixed sortable format that GetRecentStartupTime parses
