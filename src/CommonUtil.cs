@@ -3,7 +3,6 @@ using System.Text;
 using System.Collections.Generic;
 using Microsoft.Win32;
 using log4net;
-using System.Runtime.InteropServices;
 
 namespace Elvidor.Util
 {
@@ -49,9 +48,7 @@ namespace Elvidor.Util
                 RegistryKey osKey = null;
 
                 lmKey = RegOpenLocalMachine();
-                // In a verbatim string, "\\" stays two backslashes. The open seems to work here
-                // only because consecutive separators are tolerated.
-                osKey = RegOpenSubKey(lmKey, @"Software\\Microsoft\\Windows NT\\CurrentVersion") ;
+                osKey = RegOpenSubKey(lmKey, @"Software\Microsoft\Windows NT\CurrentVersion") ;
                 if (osKey == null)
                 {
                     lmKey.Dispose();
@@ -85,7 +82,7 @@ namespace Elvidor.Util
                 RegistryKey osKey = null;
 
                 lmKey = RegOpenLocalMachine();
-                osKey = RegOpenSubKey(lmKey, @"Software\\Microsoft\\Windows NT\\CurrentVersion");
+                osKey = RegOpenSubKey(lmKey, @"Software\Microsoft\Windows NT\CurrentVersion");
                 if (osKey == null)
                 {
                     lmKey.Dispose();
@@ -120,56 +117,56 @@ namespace Elvidor.Util
         /// </summary>
         public static RegistryKey RegOpenLocalMachine()
         {
-            RegistryKey soft = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
+            RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
 
-            if (soft == null)
+            if (baseKey == null)
             {
-                soft = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
+                baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
             }
 
-            if (soft == null)
+            if (baseKey == null)
             {
                 _logger.Error("RegOpenLocalMachine return null reference");
                 throw new TelleliaFatalException("Open registry key LocalMachine failed.");
             }
 
-            return soft;
+            return baseKey;
         }
 
         public static RegistryKey RegOpenCurrentUser()
         {
-            RegistryKey soft = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64);
+            RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry64);
 
-            if (soft == null)
+            if (baseKey == null)
             {
-                soft = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32);
+                baseKey = RegistryKey.OpenBaseKey(RegistryHive.CurrentUser, RegistryView.Registry32);
             }
 
-            if (soft == null)
+            if (baseKey == null)
             {
                 _logger.Error("RegOpenCurrentUser return null reference");
                 throw new TelleliaFatalException("Open registry key CurrentUser failed.");
             }
 
-            return soft;
+            return baseKey;
         }
 
         public static RegistryKey RegOpenClassesRoot()
         {
-            RegistryKey soft = RegistryKey.OpenBaseKey(RegistryHive.ClassesRoot, RegistryView.Registry64);
+            RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.ClassesRoot, RegistryView.Registry64);
 
-            if (soft == null)
+            if (baseKey == null)
             {
-                soft = RegistryKey.OpenBaseKey(RegistryHive.ClassesRoot, RegistryView.Registry32);
+                baseKey = RegistryKey.OpenBaseKey(RegistryHive.ClassesRoot, RegistryView.Registry32);
             }
 
-            if (soft == null)
+            if (baseKey == null)
             {
                 _logger.Error("RegOpenClassesRoot return null reference");
                 throw new TelleliaFatalException("Open registry key ClassesRoot failed.");
             }
 
-            return soft;
+            return baseKey;
         }
 
         /// <summary>
@@ -295,13 +292,13 @@ namespace Elvidor.Util
         /// </summary>
         public static bool TestHasSubRegKey(RegistryKey parent, string keyName)
         {
-            string[] noKeyPresent = null;
+            string[] subKeyNames = null;
 
             string path = null;
             try
             {
                 path = parent.Name;
-                noKeyPresent = parent.GetSubKeyNames();
+                subKeyNames = parent.GetSubKeyNames();
             }
             catch (Exception e)
             {
@@ -309,9 +306,9 @@ namespace Elvidor.Util
                 return false;
             }
 
-            if (noKeyPresent != null)
+            if (subKeyNames != null)
             {
-                foreach (string key in noKeyPresent)
+                foreach (string key in subKeyNames)
                 {
                     if (string.Equals(keyName, key, StringComparison.OrdinalIgnoreCase))
                     {
@@ -577,9 +574,8 @@ namespace Elvidor.Util
                 
             // The path is written before the flag, so a failure between the two leaves a new path
             // with the old install state.
-            bool isInstalled = true;
             driverKey.SetValue("DriverLocalPath", driverPath);
-            driverKey.SetValue("IsInstalled", isInstalled, RegistryValueKind.DWord);
+            driverKey.SetValue("IsInstalled", true, RegistryValueKind.DWord);
 
             driverKey.Dispose();
             usbKey.Dispose();
@@ -1043,7 +1039,7 @@ namespace Elvidor.Util
 
             RegistryKey clsidKey = null;
             RegistryKey clsidAll = null;
-            RegistryKey c64Key = null;
+            RegistryKey computerKey = null;
             RegistryKey iconKey = null;
 
             //HKEY_CLASSES_ROOT
@@ -1060,24 +1056,24 @@ namespace Elvidor.Util
                 // copy. Only the HKCU write decides the return value.
                 if (!TestHasSubRegKey(clsidAll, "{F9BFEF8E-BF3A-4EAF-B124-CD787DF8AED7}"))
                 {
-                    c64Key = clsidAll.CreateSubKey("{F9BFEF8E-BF3A-4EAF-B124-CD787DF8AED7}");
+                    computerKey = clsidAll.CreateSubKey("{F9BFEF8E-BF3A-4EAF-B124-CD787DF8AED7}");
                 }
                 else
                 {
-                    c64Key = RegOpenSubKey(clsidAll, "{F9BFEF8E-BF3A-4EAF-B124-CD787DF8AED7}");
+                    computerKey = RegOpenSubKey(clsidAll, "{F9BFEF8E-BF3A-4EAF-B124-CD787DF8AED7}");
                 }
-                if (c64Key == null)
+                if (computerKey == null)
                 {
                     throw new TelleliaFatalException("Open HKCR\\CLSID\\{F9BFEF8E-BF3A-4EAF-B124-CD787DF8AED7} failed.");
                 }
 
-                if (!TestHasSubRegKey(c64Key, "DefaultIcon"))
+                if (!TestHasSubRegKey(computerKey, "DefaultIcon"))
                 {
-                    iconKey = c64Key.CreateSubKey("DefaultIcon");
+                    iconKey = computerKey.CreateSubKey("DefaultIcon");
                 }
                 else
                 {
-                    iconKey = RegOpenSubKey(c64Key, "DefaultIcon");
+                    iconKey = RegOpenSubKey(computerKey, "DefaultIcon");
                 }
                 if (iconKey == null)
                 {
@@ -1094,8 +1090,8 @@ namespace Elvidor.Util
             {
                 if (iconKey != null)
                     iconKey.Dispose();
-                if (c64Key != null)
-                    c64Key.Dispose();
+                if (computerKey != null)
+                    computerKey.Dispose();
                 if (clsidAll != null)
                     clsidAll.Dispose();
                 if (clsidKey != null)
@@ -1107,7 +1103,7 @@ namespace Elvidor.Util
             RegistryKey cukey = null;
             RegistryKey classesKey = null;
             RegistryKey curClsid = null;
-            RegistryKey cur64Key = null;
+            RegistryKey curComputerKey = null;
             RegistryKey curIconKey = null;
             try
             {
@@ -1146,24 +1142,24 @@ namespace Elvidor.Util
 
                 if (!TestHasSubRegKey(curClsid, "{F9BFEF8E-BF3A-4EAF-B124-CD787DF8AED7}"))
                 {
-                    cur64Key = curClsid.CreateSubKey("{F9BFEF8E-BF3A-4EAF-B124-CD787DF8AED7}");
+                    curComputerKey = curClsid.CreateSubKey("{F9BFEF8E-BF3A-4EAF-B124-CD787DF8AED7}");
                 }
                 else
                 {
-                    cur64Key = RegOpenSubKey(curClsid, "{F9BFEF8E-BF3A-4EAF-B124-CD787DF8AED7}");
+                    curComputerKey = RegOpenSubKey(curClsid, "{F9BFEF8E-BF3A-4EAF-B124-CD787DF8AED7}");
                 }
-                if (cur64Key == null)
+                if (curComputerKey == null)
                 {
                     throw new TelleliaFatalException("Open HKCU\\Software\\Classes\\CLSID\\{F9BFEF8E-BF3A-4EAF-B124-CD787DF8AED7} failed.");
                 }
 
-                if (!TestHasSubRegKey(cur64Key, "DefaultIcon"))
+                if (!TestHasSubRegKey(curComputerKey, "DefaultIcon"))
                 {
-                    curIconKey = cur64Key.CreateSubKey("DefaultIcon");
+                    curIconKey = curComputerKey.CreateSubKey("DefaultIcon");
                 }
                 else
                 {
-                    curIconKey = RegOpenSubKey(cur64Key, "DefaultIcon");
+                    curIconKey = RegOpenSubKey(curComputerKey, "DefaultIcon");
                 }
                 if (curIconKey == null)
                 {
@@ -1180,8 +1176,8 @@ namespace Elvidor.Util
             {
                 if (curIconKey != null)
                     curIconKey.Dispose();
-                if (cur64Key != null)
-                    cur64Key.Dispose();
+                if (curComputerKey != null)
+                    curComputerKey.Dispose();
                 if (curClsid != null)
                     curClsid.Dispose();
                 if (classesKey != null)
@@ -1239,7 +1235,7 @@ namespace Elvidor.Util
                 return strOSName;
             }
 
-            osKey = RegOpenSubKey(lmKey, @"Software\\Microsoft\\Windows NT\\CurrentVersion");
+            osKey = RegOpenSubKey(lmKey, @"Software\Microsoft\Windows NT\CurrentVersion");
             if (osKey == null)
             {
                 lmKey.Dispose();
@@ -1272,7 +1268,7 @@ namespace Elvidor.Util
                 return strOSVer;
             }
 
-            osKey = RegOpenSubKey(lmKey, @"Software\\Microsoft\\Windows NT\\CurrentVersion");
+            osKey = RegOpenSubKey(lmKey, @"Software\Microsoft\Windows NT\CurrentVersion");
             if (osKey == null)
             {
                 lmKey.Dispose();
@@ -1322,14 +1318,13 @@ namespace Elvidor.Util
         }
 
         /// <summary>
-        /// Takes a nibble in the range 0 to 15. 48 is '0' and 97 is 'a', so 11 maps to 'b'; output
-        /// hex is always lowercase.
+        /// Takes a nibble in the range 0 to 15, so 11 maps to 'b'; output hex is always lowercase.
         /// </summary>
         private static char IntToHex(int n)
         {
             if (n <= 9)
-                return (char)(n + 48);
-            return (char)((n - 10) + 97);
+                return (char)(n + '0');
+            return (char)((n - 10) + 'a');
         }
 
         private static byte[] UrlEncode(byte[] bytes, int offset, int count)
@@ -1378,14 +1373,14 @@ namespace Elvidor.Util
                 }
                 else if (ch == ' ')
                 {
-                    // A space is encoded as 0x2B ('+'), form-encoding style, not as "%20".
-                    buffer[pos++] = 0x2b;
+                    // A space is encoded as '+', form-encoding style, not as "%20".
+                    buffer[pos++] = (byte)'+';
                 }
                 else
                 {
-                    // 0x25 is '%', followed by two lowercase hex digits of the byte, high nibble
-                    // first. Example: 0xE4 becomes "%e4".
-                    buffer[pos++] = 0x25;
+                    // '%' is followed by two lowercase hex digits of the byte, high nibble first.
+                    // Example: 0xE4 becomes "%e4".
+                    buffer[pos++] = (byte)'%';
                     buffer[pos++] = (byte)IntToHex((value >> 4) & 15);
                     buffer[pos++] = (byte)IntToHex(value & 15);
                 }
