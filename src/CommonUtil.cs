@@ -934,7 +934,7 @@ namespace Elvidor.Util
             return retVal;
         }
 
-        /// <returns><c>true</c>, if windwows update satrted was ised, <c>false</c> otherwise.</returns>
+        /// <returns><c>true</c> if the Windows Update service (wuauserv) starts automatically, <c>false</c> otherwise.</returns>
         public static bool IsWindwowsUpdateSatrted()
         {
             RegistryKey lmKey = null;
